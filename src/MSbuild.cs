@@ -75,12 +75,16 @@ namespace KGnReUscBD
 
         /// <summary>
         /// Remembers the endpoint values for later reconnects and replaces the current channel; the
-        /// old channel is not closed here.
+        /// old channel is aborted, since it may be broken.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnReUscWCF>(valueA, valueB).Channel;
         }
         public object AS_ApplyUpdates(string ProviderName, System.Object Delta, int MaxErrors, out int ErrorCount, ref System.Object OwnerData)
