@@ -357,17 +357,14 @@ namespace KGnReUscBD
                 // Stored before the call so InicializaServer can log in again with the same data
                 // after a dropped connection.
                 g_data_in = p_data_in;
-                int rta = 0;
 
-                object[] x = (object[])p_data_in;
-
-                object[] y;
+                object[] _pDataOUT;
 
                 // The result code is passed back unchanged; InicializaServer treats 1 as a failed
                 // login.
-                rta = com.ProgramLogin(x, out y, out p_txtError);
+                int rta = com.ProgramLogin((object[])p_data_in, out _pDataOUT, out p_txtError);
 
-                p_data_out = y;
+                p_data_out = _pDataOUT;
                 return rta;
             }
             catch (FaultException e)
@@ -448,10 +445,9 @@ namespace KGnReUscBD
         {
             try
             {
-                object[] _pArrPrograma = (object[])pArrPrograma;
                 object[] _pDataOUT;
 
-                com.BuscarPathProgramaArreglo(_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
 
                 pDataOUT = _pDataOUT;
             }
@@ -477,11 +473,7 @@ namespace KGnReUscBD
         {
             try
             {
-                object[] _pDataIN = (object[])pDataIN;
-
-                int rta = com.GenerarRMT(_pDataIN);
-
-                return rta;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -505,10 +497,7 @@ namespace KGnReUscBD
         {
             try
             {
-
-                object[] _pDataIN = (object[])pDataIN;
-
-                com.AsignaEmpresa(_pDataIN);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -531,15 +520,12 @@ namespace KGnReUscBD
         public int EjecutarSQL(Object pDataIN, out Object pDataOUT, out string pStError)
         {
 
-            object[] l_pDataIN;
             object[] _pDataOUT;
             int rta;
 
             try
             {
-                l_pDataIN = (object[])pDataIN;
-
-                rta = com.EjecutarSQL(l_pDataIN, out _pDataOUT, out pStError);
+                rta = com.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
 
                 pDataOUT = _pDataOUT;
 
@@ -554,9 +540,7 @@ namespace KGnReUscBD
                 // The request is cast again and resent after reconnecting; if the SQL had already
                 // run on the server before the connection broke, it may run twice.
                 InicializaServer();
-                l_pDataIN = (object[])pDataIN;
-
-                rta = com.EjecutarSQL(l_pDataIN, out _pDataOUT, out pStError);
+                rta = com.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
 
                 pDataOUT = _pDataOUT;
 
@@ -566,9 +550,7 @@ namespace KGnReUscBD
             catch (TimeoutException e)
             {
                 InicializaServer();
-                l_pDataIN = (object[])pDataIN;
-
-                rta = com.EjecutarSQL(l_pDataIN, out _pDataOUT, out pStError);
+                rta = com.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
 
                 pDataOUT = _pDataOUT;
 
